@@ -171,7 +171,7 @@ namespace DirectShowLib
 
 	static class HResult
 	{
-		public const int S_OK = 0, S_FALSE = 1, E_NOINTERFACE = unchecked((int)0x80004002), E_INVALIDARG = unchecked((int)0x80070057);
+		public const int S_OK = 0, S_FALSE = 1, E_NOTIMPL = unchecked((int)0x80004001), E_NOINTERFACE = unchecked((int)0x80004002), E_INVALIDARG = unchecked((int)0x80070057);
 
 		// QueryInterface: the object itself when it has the interface of that id
 		public static int Query(object obj, Guid iid, out object found)

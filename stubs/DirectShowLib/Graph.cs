@@ -11,19 +11,22 @@ namespace DirectShowLib
 {
 	public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
 	{
-		// The builder works on the filters that it is handed, which Form1 adds to the graph itself
-		public int SetFiltergraph(IGraphBuilder graph) => HResult.S_OK;
+		FilterGraph graph;
+
+		public int SetFiltergraph(IGraphBuilder graph)
+		{
+			this.graph = (FilterGraph)graph;
+			return HResult.S_OK;
+		}
 
 		public int FindInterface(Guid category, Guid type, IBaseFilter filter, Guid iid, out object found)
 		{
 			return HResult.Query(filter, iid, out found);
 		}
 
-		// Connects the camera's output to the renderer
 		public int RenderStream(Guid category, Guid type, object source, IBaseFilter compressor, IBaseFilter renderer)
 		{
-			((VideoMixingRenderer9)renderer).Source = (CaptureFilter)source;
-			return HResult.S_OK;
+			return graph.Connect((CaptureFilter)source, (VideoMixingRenderer9)renderer);
 		}
 	}
 
@@ -34,6 +37,17 @@ namespace DirectShowLib
 		public int AddFilter(IBaseFilter filter, string name)
 		{
 			filters.Add(filter);
+			return HResult.S_OK;
+		}
+
+		// Connects the camera's output to the renderer, both of them in this graph
+		internal int Connect(CaptureFilter source, VideoMixingRenderer9 renderer)
+		{
+			if (!filters.Contains(source) || !filters.Contains(renderer))
+			{
+				return HResult.E_INVALIDARG;
+			}
+			renderer.Source = source;
 			return HResult.S_OK;
 		}
 
@@ -65,9 +79,9 @@ namespace DirectShowLib
 		}
 
 		// Windowless, with one stream, is the one way this stand-in renders
-		public int SetRenderingMode(VMR9Mode mode) => HResult.S_OK;
+		public int SetRenderingMode(VMR9Mode mode) => mode == VMR9Mode.Windowless ? HResult.S_OK : HResult.E_NOTIMPL;
 
-		public int SetNumberOfStreams(int count) => HResult.S_OK;
+		public int SetNumberOfStreams(int count) => count == 1 ? HResult.S_OK : HResult.E_NOTIMPL;
 
 		public int SetVideoPosition(DsRect source, DsRect destination)
 		{

@@ -223,7 +223,7 @@ namespace VCC100
 
                 // Render the preview pin on the video capture filter
                 // Use this instead of graphBuilder.RenderFile
-                hr = graphBuilder.RenderStream(PinCategory.Capture, MediaType.Video, (object)(camCap), null, vmr);
+                hr = graphBuilder.RenderStream(PinCategory.Capture, MediaType.Video, camCap, null, vmr);
                 DsError.ThrowExceptionForHR(hr);
 
                 // Start previewing video data
@@ -412,7 +412,7 @@ namespace VCC100
                     }
                     else if (mediaType.sampleSize > sizeRes)    //else remember highest resolution YUY2 format
                     {
-                        sizeRes = (int)mediaType.sampleSize;
+                        sizeRes = mediaType.sampleSize;
                         indexYUY2 = index;     
                     }
                 }
@@ -431,9 +431,7 @@ namespace VCC100
             CamWres = caps.MinOutputSize.Width;
             CamHres = caps.MinOutputSize.Height;
 
-            string ResString = "Video Resolution:" + CamWres + " x " + CamHres;
-
-            this.VideoRes_Label.Text = ResString;
+            this.VideoRes_Label.Text = "Video Resolution:" + CamWres + " x " + CamHres;
         }
 		
 		public void SetDefaultSettings()
@@ -638,7 +636,7 @@ namespace VCC100
             DsError.ThrowExceptionForHR(hr);
 
             //determine ascale factor by x-axis change
-            changeSize = (float)csNew.Width / (float)csCurrent.Width;
+            changeSize = (float)csNew.Width / csCurrent.Width;
 
             //determine our new picture pane size
             rect.Width = (int)(changeSize * rect.Width);
@@ -651,7 +649,7 @@ namespace VCC100
             {
                 changeSize += 0.01f;
             }
-            csNew.Height = (int)(changeSize * (float)csCurrent.Height);
+            csNew.Height = (int)(changeSize * csCurrent.Height);
 
             //move controls appropriately 
             lPt = label1.Location;
@@ -756,10 +754,7 @@ namespace VCC100
         {
             if (m.Msg == WM_SYSCOMMAND)
             {
-                    IntPtr nWPARAM = m.WParam;
-                    int nIDMenu = nWPARAM.ToInt32();
-                   
-                    switch(nIDMenu)
+                    switch(m.WParam.ToInt32())
                     {
                         case IDM_CAMERA_OPTIONS :
                             if (m_fCameraOptions)

@@ -11,7 +11,7 @@ using DirectShowLib;
 using VCC100;
 using Xunit;
 
-// The jobs of ../shared/JOBS.md, run through Form1 and Program as the program joins them, on the stand-ins of stubs/
+// What the viewer does, run through Form1 and Program as the program joins them, on the stand-ins of stubs/
 public class Form1Tests
 {
 	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
